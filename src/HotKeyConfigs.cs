@@ -10,10 +10,7 @@ public static class HotKeyConfigs {
 	public static float[] UserTextSize_TEXTPREF = new float[10] { 60, 60, 60, 60, 60, 60, 60, 60, 60, 60 };
 	public static float[] TextColor_Shadow_Distance_TEXTPREF = new float[10] { 4, 4, 4, 4, 4, 4, 4, 4, 4, 4 };
 	public static float[] TextColor_Border_Size_TEXTPREF = new float[10] { 2, 2, 2, 2, 2, 2, 2, 2, 2, 2 };
-	/// <summary>
-	/// This array holds nine entries while the others hold ten, so slot 9 has no text colour.
-	/// </summary>
-	public static Color32[] TextColor_TEXTPREF = new Color32[9] { new Color32(255, 255, 255, 255), new Color32(255, 255, 255, 255), new Color32(255, 255, 255, 255), new Color32(255, 255, 255, 255), new Color32(255, 255, 255, 255), new Color32(255, 255, 255, 255), new Color32(255, 255, 255, 255), new Color32(255, 255, 255, 255), new Color32(255, 255, 255, 255) };
+	public static Color32[] TextColor_TEXTPREF = new Color32[10] { new Color32(255, 255, 255, 255), new Color32(255, 255, 255, 255), new Color32(255, 255, 255, 255), new Color32(255, 255, 255, 255), new Color32(255, 255, 255, 255), new Color32(255, 255, 255, 255), new Color32(255, 255, 255, 255), new Color32(255, 255, 255, 255), new Color32(255, 255, 255, 255), new Color32(255, 255, 255, 255) };
 	public static Color32[] TextColor_Shadow_TEXTPREF = new Color32[10] { new Color32(0, 0, 0, 255), new Color32(0, 0, 0, 255), new Color32(0, 0, 0, 255), new Color32(0, 0, 0, 255), new Color32(0, 0, 0, 255), new Color32(0, 0, 0, 255), new Color32(0, 0, 0, 255), new Color32(0, 0, 0, 255), new Color32(0, 0, 0, 255), new Color32(0, 0, 0, 255) };
 	public static Color32[] TextColor_Border_TEXTPREF = new Color32[10] { new Color32(0, 0, 0, 255), new Color32(0, 0, 0, 255), new Color32(0, 0, 0, 255), new Color32(0, 0, 0, 255), new Color32(0, 0, 0, 255), new Color32(0, 0, 0, 255), new Color32(0, 0, 0, 255), new Color32(0, 0, 0, 255), new Color32(0, 0, 0, 255), new Color32(0, 0, 0, 255) };
 

@@ -145,14 +145,14 @@ public class NetworkingScript : MonoBehaviour {
 	/// </summary>
 	public void StartHosting() {
 
+		Port = System.Int32.Parse( Port_Input.GetComponent<InputField>().text );
+
 		BottomWrap.GetComponent<ToggleWindow> ().closeWindow();
 		BottomLWrap.GetComponent<ToggleWindow> ().closeWindow();
 		BottomRWrap.GetComponent<ToggleWindow> ().closeWindow();
 
 		updateConnectionStatusString("Hosting");
 		isHost = true;
-
-		Port = System.Int32.Parse( Port_Input.GetComponent<InputField>().text );
 
 		NetworkServer.Listen(Port);
 
