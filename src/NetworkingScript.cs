@@ -187,6 +187,9 @@ public class NetworkingScript : MonoBehaviour {
 
 		isClient = true;
 
+		if (myclient != null) {
+			myclient.Disconnect ();
+		}
 		myclient = new NetworkClient ();
 		myclient.Connect (IP, Port);
 
@@ -211,6 +214,9 @@ public class NetworkingScript : MonoBehaviour {
 
 		isClient = true;
 
+		if (myclient != null) {
+			myclient.Disconnect ();
+		}
 		myclient = new NetworkClient();
 		myclient = ClientScene.ConnectLocalServer();
 

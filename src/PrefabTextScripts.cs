@@ -35,7 +35,9 @@ public class PrefabTextScripts : MonoBehaviour {
 
 		this.GetComponent<RectTransform> ().sizeDelta = GreenScreen.GetComponent<RectTransform> ().sizeDelta;
 		Main.GetComponent<RectTransform> ().sizeDelta = GreenScreen.GetComponent<RectTransform> ().sizeDelta;
-		Shadow_Object.GetComponent<RectTransform> ().sizeDelta = GreenScreen.GetComponent<RectTransform> ().sizeDelta;
+		if(Shadow_Object != null) {
+			Shadow_Object.GetComponent<RectTransform> ().sizeDelta = GreenScreen.GetComponent<RectTransform> ().sizeDelta;
+		}
 
 		// Passes the field explicitly; the parameter of updateText shadows it.
 		updateText (UserText);
