@@ -217,7 +217,6 @@ public class NetworkingScript : MonoBehaviour {
 		if (myclient != null) {
 			myclient.Disconnect ();
 		}
-		myclient = new NetworkClient();
 		myclient = ClientScene.ConnectLocalServer();
 
 		myclient.RegisterHandler (MsgType.Connect, OnConnected);
