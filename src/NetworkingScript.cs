@@ -199,8 +199,6 @@ public class NetworkingScript : MonoBehaviour {
 		myclient.RegisterHandler (MsgType.Disconnect, OnDisconnected);
 		myclient.RegisterHandler (MsgType.Error, OnError);
 
-		myclient.RegisterHandler (MsgType.Error, OnError);
-
 		myclient.RegisterHandler (MyMsgTypes.HostReceivedSubmittedString, GotStringFromServer);
 		myclient.RegisterHandler (MyMsgTypes.GreenScreenSizes, UpdateGreenScreenSize);
 
